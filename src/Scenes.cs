@@ -97,7 +97,7 @@ namespace Evsanor
             StageManager stage = stageObject.AddComponent<StageManager>();
             stage.gradient = Colors();
             stage.colorSpeed = 20f;
-            stage.baseSpeed = 8f;
+            stage.baseSpeed = 6f;
             stage.diamondGetClip = Asset<AudioClip>("Diamond");
             stage.starGetClip = Asset<AudioClip>("Star");
             Transform canvas = Make("Canvas").transform;

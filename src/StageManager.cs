@@ -133,6 +133,7 @@ namespace Evsanor {
 
         public void StartGame() {
             waiting = false;
+            baseSpeed = music.baseSpeed;
             audio.clip = music.clip;
             audio.Play();
             diamondGet = 0;
@@ -266,6 +267,8 @@ namespace Evsanor {
             GameManager.instance.AddDiamond(diamondGet);
             music.STAR = starGet;
             music.HIGHSCORE = score;
+            PlayerPrefs.SetInt("STAR_" + music.name, music.STAR);
+            PlayerPrefs.SetInt("HIGHSCORE_" + music.name, music.HIGHSCORE);
 
             if (diamondGet > 0) {
                 txtDiamondGet.transform.parent.gameObject.SetActive(true);
