@@ -32,14 +32,14 @@ namespace Evsanor
             {
                 if (ball.price > 0)
                 {
-                    MainMenuManager.instance.buttBuyBall.SetActive(false);
-                    MainMenuManager.instance.buttWatchAdsBall.SetActive(true);
+                    MainMenuManager.instance.buttBuyBall.SetActive(true);
+                    MainMenuManager.instance.buttWatchAdsBall.SetActive(false);
                     MainMenuManager.instance.txtPrice.text = ball.price.ToString();
                 }
                 else
                 {
-                    MainMenuManager.instance.buttBuyBall.SetActive(true);
-                    MainMenuManager.instance.buttWatchAdsBall.SetActive(false);
+                    MainMenuManager.instance.buttBuyBall.SetActive(false);
+                    MainMenuManager.instance.buttWatchAdsBall.SetActive(true);
                 }
             }
             else
