@@ -42,7 +42,7 @@ namespace Evsanor {
             startPos = targetObj.position.z;
             // Midpoint in z between the ball and the target where the bounce switches from rising
             // to falling.
-            middlePos = ((transform.position.z - targetObj.position.z - (targetObj.position.z / 2f)) / 2f) + startPos;
+            middlePos = ((transform.position.z - targetObj.position.z) / 2f) + startPos;
             // A farther target gives a faster forward spin, so roughly one turn fits each hop.
             rotateSpeed = (transform.position.z - targetObj.position.z) * 10f * StageManager.instance.baseSpeed;
         }
