@@ -35,9 +35,10 @@ namespace Evsanor {
         }
 
         protected void Spawn() {
-            // Returning here also ends the Invoke chain; once the stage pauses, nothing spawns
-            // until Spawn is called again.
+            // While the stage pauses nothing spawns, but the Invoke chain goes on, so spawning
+            // resumes once the stage runs again.
             if (StageManager.instance.waiting) {
+                Invoke("Spawn", delayMin);
                 return;
             }
             GameObject result = null;
