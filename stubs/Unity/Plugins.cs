@@ -85,14 +85,13 @@ namespace GoogleMobileAds.Api
     public class BannerView
     {
         readonly string adUnitId;
-        public bool isShown { get; private set; }
 
         public BannerView(string adUnitId, AdSize size, AdPosition position) { this.adUnitId = adUnitId; }
 
         public void LoadAd(AdRequest request) { }
-        public void Show() { isShown = true; Debug.Log("Banner shown: " + adUnitId); }
-        public void Hide() { isShown = false; }
-        public void Destroy() { isShown = false; }
+        public void Show() { Debug.Log("Banner shown: " + adUnitId); }
+        public void Hide() { }
+        public void Destroy() { }
     }
 
     public class InterstitialAd
