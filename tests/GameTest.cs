@@ -33,6 +33,8 @@ public abstract class GameTest : IDisposable
     public void Dispose()
     {
         Console.SetOut(console);
+        if (Directory.Exists(Path.GetDirectoryName(save)))
+            Directory.Delete(Path.GetDirectoryName(save), true);
     }
 
     protected static void Proxy(int port)
