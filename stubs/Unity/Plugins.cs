@@ -67,19 +67,15 @@ namespace GoogleMobileAds.Api
 
     public enum AdPosition
     {
-        Top,
         Bottom
     }
 
     public class Reward : EventArgs
     {
-        public string Type = "reward";
-        public double Amount = 1;
     }
 
     public class AdFailedToLoadEventArgs : EventArgs
     {
-        public string Message;
     }
 
     public class BannerView
