@@ -34,6 +34,7 @@ namespace UnityEngine
         internal static List<Invocation> invokes = new List<Invocation>();
         internal static bool building;
         static readonly List<KeyValuePair<string, Action>> scenes = new List<KeyValuePair<string, Action>>();
+        static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
         static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
         static int frameCount, pendingScene = -1;
         static bool inEndOfFrame;
@@ -211,15 +212,14 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>The parameterless method of that name, looked up once a type, since messages go out every frame.</summary>
         internal static MethodInfo Find(Type type, string name)
         {
-            for (; type != null; type = type.BaseType)
-            {
-                MethodInfo m = type.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
-                if (m != null)
-                    return m;
-            }
-            return null;
+            if (methods.TryGetValue((type, name), out MethodInfo found))
+                return found;
+            for (Type t = type; t != null && found == null; t = t.BaseType)
+                found = t.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
+            return methods[(type, name)] = found;
         }
 
         static object Send(MonoBehaviour b, string message)
