@@ -156,11 +156,15 @@ public class AdsManager : MonoBehaviour {
     }
 
     public void HideBanner() {
-        bannerView.Hide();
+        if (bannerView != null) {
+            bannerView.Hide();
+        }
     }
 
     public void ShowBanner() {
-        bannerView.Show();
+        if (bannerView != null) {
+            bannerView.Show();
+        }
     }
 
     // interstitial ads

@@ -236,7 +236,7 @@ namespace Evsanor {
 
         /// <summary>
         /// Waits until the ad closes; with no reward the countdown has already been stopped, so
-        /// nothing further happens here.
+        /// the game ends here.
         /// </summary>
         IEnumerator WaitContinueAds() {
             while (AdsManager.instance.rewardInShow) {
@@ -245,6 +245,8 @@ namespace Evsanor {
 
             if (AdsManager.instance.rewardGet) {
                 ContinueGame();
+            } else {
+                GameOver();
             }
         }
 

@@ -124,6 +124,14 @@ public class PlayTests : GameTest
         Assert.False(Visible("ContinuePanel"));
         Do("tap", "wait 0.5");
         Assert.False(StageManager.instance.waiting);
+
+        Start();
+        GoogleMobileAds.Api.RewardBasedVideoAd.Instance.closedBeforeEnd = true;
+        PlayFirstSong();
+        Miss();
+        Do("wait 0.6", "click StageManager ContinueWatchAds", "wait 0.1");
+        Assert.False(Visible("ContinuePanel"));
+        Assert.True(Visible("GameOverPanel"));
     }
 
     [Fact]

@@ -83,5 +83,11 @@ public class ServerTests : GameTest
         Until(() => output.ToString().Contains("Banner shown: ca-app-pub-1111111111111111/1000000001"));
         Do("click MainMenuManager GetBonusDiamond");
         Assert.Contains("Rewarded video shown: ca-app-pub-1111111111111111/1000000003", output.ToString());
+
+        Saved("isRemove", 1);
+        Start();
+        output.GetStringBuilder().Clear();
+        Do("click AdsManager HideBanner", "click AdsManager ShowBanner", "wait 1");
+        Assert.DoesNotContain("Banner shown", output.ToString());
     }
 }

@@ -117,6 +117,8 @@ namespace GoogleMobileAds.Api
         bool loaded;
         public event EventHandler<Reward> OnAdRewarded;
         public event EventHandler<EventArgs> OnAdClosed;
+        /// <summary>Set by a test: the player closes each video before its end, so it gives no reward.</summary>
+        public bool closedBeforeEnd;
 
         static RewardBasedVideoAd()
         {
@@ -137,7 +139,8 @@ namespace GoogleMobileAds.Api
         {
             loaded = false;
             Debug.Log("Rewarded video shown: " + adUnitId);
-            OnAdRewarded?.Invoke(this, new Reward());
+            if (!closedBeforeEnd)
+                OnAdRewarded?.Invoke(this, new Reward());
             OnAdClosed?.Invoke(this, EventArgs.Empty);
         }
     }
