@@ -115,7 +115,16 @@ public class AdsManager : MonoBehaviour {
         WWW www = new WWW(adsURL);
         yield return www;
 
+        // A failed or empty download keeps the serialized IDs.
+        if (!string.IsNullOrEmpty(www.error)) {
+            www.Dispose();
+            yield break;
+        }
         Ads ads = JsonConvert.DeserializeObject<Ads>(www.text);
+        www.Dispose();
+        if (ads == null) {
+            yield break;
+        }
 
         appID = ads.AppID;
         bannerID = ads.Banner;

@@ -187,14 +187,17 @@ namespace Evsanor
             if (!String.IsNullOrEmpty(www.error))
             {
                 print(www.error);
+                www.Dispose();
                 yield break;
             }
             print(www.text);
             if (www.text.Contains("Failed"))
             {
+                www.Dispose();
                 yield break;
             }
             musik = JsonConvert.DeserializeObject<MUSIK[]>(www.text);
+            www.Dispose();
             for (int i = 0; i < musik.Length; i++)
             {
                 Music tempMusic = new Music();

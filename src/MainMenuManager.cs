@@ -208,15 +208,15 @@ namespace Evsanor
         {
             Music temp = GameManager.instance.selectedMusic;
             WWW www;
-            if (!IsInDataFolder(Application.persistentDataPath + temp.name + ".mp3"))
+            if (!IsInDataFolder(Application.persistentDataPath + "/" + temp.name + ".mp3"))
             {
                 print("Invalid music name: " + temp.name);
                 imgLoadClip.fillAmount = 0;
                 yield break;
             }
-            if (File.Exists(Application.persistentDataPath + temp.name + ".mp3"))
+            if (File.Exists(Application.persistentDataPath + "/" + temp.name + ".mp3"))
             {
-                www = new WWW("file:///" + Application.persistentDataPath + temp.name + ".mp3");
+                www = new WWW("file:///" + Application.persistentDataPath + "/" + temp.name + ".mp3");
                 while (!www.isDone)
                 {
                     imgLoadClip.fillAmount = www.progress;
@@ -227,6 +227,7 @@ namespace Evsanor
                 {
                     print(www.error);
                     imgLoadClip.fillAmount = 0;
+                    www.Dispose();
                     yield break;
                 }
             }
@@ -243,13 +244,15 @@ namespace Evsanor
                 {
                     print(www.error);
                     imgLoadClip.fillAmount = 0;
+                    www.Dispose();
                     yield break;
                 }
 
-                File.WriteAllBytes(Application.persistentDataPath + temp.name + ".mp3", www.bytes);
+                File.WriteAllBytes(Application.persistentDataPath + "/" + temp.name + ".mp3", www.bytes);
             }
             imgLoadClip.fillAmount = 0;
             temp.clip = www.GetAudioClipCompressed(false);
+            www.Dispose();
             temp.clip.name = temp.name;
             Invoke("GoToGamePlay", 2);
         }
@@ -261,7 +264,7 @@ namespace Evsanor
 
         private static bool IsInDataFolder(string localPath)
         {
-            string expected = Path.GetDirectoryName(Path.GetFullPath(Application.persistentDataPath + "_"));
+            string expected = Path.GetDirectoryName(Path.GetFullPath(Application.persistentDataPath + "/_"));
             string actual = Path.GetDirectoryName(Path.GetFullPath(localPath));
             return string.Equals(expected, actual);
         }

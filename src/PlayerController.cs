@@ -110,7 +110,7 @@ namespace Evsanor {
 
         public void RotationCalculation() {
             // The sideways roll uses only the sign of the drag, not its size.
-            transform.Rotate(-rotateSpeed * Time.deltaTime, 0, rotateSpeed * 10f * deltaX == 0 ? 0 : Mathf.Sign(deltaX) * Time.deltaTime);
+            transform.Rotate(-rotateSpeed * Time.deltaTime, 0, rotateSpeed * 10f * (deltaX == 0 ? 0 : Mathf.Sign(deltaX)) * Time.deltaTime);
         }
 
         private void OnTriggerEnter(Collider other) {

@@ -23,7 +23,7 @@ public class ServerTests : GameTest
     [Fact]
     public void AnOnlineSongIsDownloadedOnceThenReadFromTheSaveFolder()
     {
-        string file = save + "Ocean.mp3";
+        string file = Path.Combine(save, "Ocean.mp3");
         Start();
         Until(() => Find("Song(Clone)", 6) != null);
         Do("click Song(Clone)#4 ClickPlay");
@@ -57,7 +57,7 @@ public class ServerTests : GameTest
         own.Stop();
 
         Assert.Contains("Invalid music name: ../Escape", output.ToString());
-        Assert.False(File.Exists(save + "../Escape.mp3"));
+        Assert.False(File.Exists(Path.Combine(save, "../Escape.mp3")));
         Assert.Equal(0, SceneManager.GetActiveScene().buildIndex);
     }
 

@@ -289,7 +289,7 @@ namespace UnityEngine
     }
 
     /// <summary>A request through HttpClient (so http_proxy applies), or a file:// read.</summary>
-    public class WWW : CustomYieldInstruction
+    public class WWW : CustomYieldInstruction, IDisposable
     {
         readonly Task<(byte[], string)> request;
 
@@ -338,6 +338,9 @@ namespace UnityEngine
         {
             return new AudioClip { data = bytes };
         }
+
+        /// <summary>Nothing native is held here: the finished request is left to the collector.</summary>
+        public void Dispose() { }
     }
 
     public class AudioClip : Object
