@@ -13,14 +13,14 @@ namespace Evsanor {
         public GameObject diamond;
         public GameObject[] stars;
         public TMP_Text txtRatio;
-        protected DOTweenAnimation bouncyTween, doTween;
+        protected DOTweenAnimation bouncyTween, touchTween;
         protected bool isMoving;
         protected bool toLeft;
         protected bool setNextLevel = false;
 
         private void Awake() {
             bouncyTween = bouncyEffect.GetComponent<DOTweenAnimation>();
-            doTween = touchEffect.GetComponent<DOTweenAnimation>();
+            touchTween = touchEffect.GetComponent<DOTweenAnimation>();
         }
 
         /// <summary>
@@ -70,7 +70,7 @@ namespace Evsanor {
         public void Touch() {
             StageManager.instance.SCORE++;
             touchEffect.SetActive(true);
-            doTween.DOPlay();
+            touchTween.DOPlay();
             bouncyTween.DOPlay();
             
             if (setNextLevel) {
@@ -108,8 +108,8 @@ namespace Evsanor {
                 // without leftover effects.
                 bouncyTween.DOComplete();
                 bouncyTween.DORewind();
-                doTween.DOComplete();
-                doTween.DORewind();
+                touchTween.DOComplete();
+                touchTween.DORewind();
                 gameObject.SetActive(false);
             }
         }
