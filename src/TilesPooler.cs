@@ -33,19 +33,18 @@ namespace Evsanor {
         /// </summary>
         protected void StarterTiles() {
             counter = 0;
-            TilesController parent = prefabs;
             TilesController result = null;
-            Vector3 pos = parent.transform.position;
+            Vector3 pos = prefabs.transform.position;
             startingPos = pos;
 
             // The prefab is pooled but not queued, so the first target is the first starter tile.
-            listTiles.Add(parent);
+            listTiles.Add(prefabs);
 
             for (int i = 0; i < totalStarterTiles; i++) {
                 pos.x = Random.Range(minX, maxX);
                 pos.y = prefabs.transform.position.y;
                 pos.z += minDistance;
-                result = Instantiate(prefabs, pos, parent.transform.rotation, parent.transform.parent);
+                result = Instantiate(prefabs, pos, prefabs.transform.rotation, prefabs.transform.parent);
                 result.Setup();
                 listTiles.Add(result);
                 queueTiles.Enqueue(result);
