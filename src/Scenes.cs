@@ -116,7 +116,7 @@ namespace Evsanor
             stage.txtLastScore = Text("LastScore", over);
             stage.txtDiamondGet = Text("DiamondGet", Make("DiamondGetGroup", over).transform);
             stage.imgStars = new GameObject[3];
-            for (int i = 0; i < 3; i++)
+            for (int i = 0; i < stage.imgStars.Length; i++)
             {
                 stage.imgStars[i] = Make("StarImage", over);
                 stage.imgStars[i].AddComponent<Image>();
